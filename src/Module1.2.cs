@@ -61,7 +61,7 @@ internal partial class Module1
         c += "#ifndef CSBOT_REAL\r\n\r\n";
         c += "DLL_EXPORT char* GetDebugInfo()\r\n";
         c += "{\r\n";
-        c += d[1] + "char info[3000];\r\n";
+        c += d[1] + "static char info[3000];\r\n";
         c += d[1] + "sprintf(info, \"";
 
         // Format and argument list are built in two passes over the same Vars, so the nth "%d"

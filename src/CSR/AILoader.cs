@@ -61,6 +61,29 @@ namespace CSR
 
 
         /// <summary>
+        /// Attaches a loader for the AI library DllName, after unloading any AI already attached.
+        /// On failure the loader is freed and none stays attached. When the library exports
+        /// GetTeamName, TeamName takes its answer.
+        /// </summary>
+        unsafe public bool LoadAI(string DllName)
+        {
+            UnLoadAI();
+            m_loader = (CLoader*)Module1.@new(756u);
+            if (!CSR.NativeLoader.CLoader_LoadAI(m_loader, DllName))
+            {
+                CSR.NativeLoader.free(m_loader);
+                m_loader = null;
+                return false;
+            }
+            sbyte* name = CSR.NativeLoader.CLoader_GetTeamName(m_loader);
+            if (name != null)
+            {
+                TeamName = PtrToStringUtf8(name);
+            }
+            return true;
+        }
+
+        /// <summary>
         /// Unloads the AI, frees the native memory, then clears the pointer. Clearing it last makes
         /// a second call do nothing and sends later wrapper calls to their fallbacks.
         /// </summary>

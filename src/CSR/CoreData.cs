@@ -1227,4 +1227,34 @@ namespace CSR
         }
     }
 
+    /// <summary>
+    /// One robot's AI: its team name, its pins, extra C code, the nodes and functions of games 0
+    /// to 8 and the OnTimer function. A new one has empty lists and objects.
+    /// </summary>
+    [Serializable]
+    public class SM_AI
+    {
+        public string TeamName;
+        public MotherBoard_Interface MB_Interface;
+        public string AdvFunction;
+        public List<SM_Node> Nodes0, Nodes1, Nodes2, Nodes3, Nodes4, Nodes5, Nodes6, Nodes7, Nodes8;
+        public FunctionDesp Game0, Game1, Game2, Game3, Game4, Game5, Game6, Game7, Game8;
+        public FunctionDesp OnTimerFunc;
+
+        public SM_AI()
+        {
+            TeamName = "";
+            MB_Interface = new MotherBoard_Interface();
+            AdvFunction = "";
+            Nodes0 = new List<SM_Node>(); Nodes1 = new List<SM_Node>(); Nodes2 = new List<SM_Node>();
+            Nodes3 = new List<SM_Node>(); Nodes4 = new List<SM_Node>(); Nodes5 = new List<SM_Node>();
+            Nodes6 = new List<SM_Node>(); Nodes7 = new List<SM_Node>(); Nodes8 = new List<SM_Node>();
+            Game0 = new FunctionDesp(); Game1 = new FunctionDesp(); Game2 = new FunctionDesp();
+            Game3 = new FunctionDesp(); Game4 = new FunctionDesp(); Game5 = new FunctionDesp();
+            Game6 = new FunctionDesp(); Game7 = new FunctionDesp(); Game8 = new FunctionDesp();
+            OnTimerFunc = new FunctionDesp();
+        }
+    }
+
+
 }

@@ -212,7 +212,7 @@ namespace CS.Device
             String temp_description = null;
 
             ConnectionOptions connectOptions = ProcessConnection.ProcessConnectionOptions();
-            ManagementScope connectScope = ProcessConnection.ConnectionScope(Environment.MachineName, connectOptions, @"(\rootCIMV2)");
+            ManagementScope connectScope = ProcessConnection.ConnectionScope(Environment.MachineName, connectOptions, @"\root\CIMV2");
             ObjectQuery objectQuery = new ObjectQuery("SELECT * FROM Win32_PnPEntity WHERE ConfigManagerErrorCode = 0");
 
             using ( ManagementObjectSearcher searcher = new ManagementObjectSearcher(connectScope, objectQuery))
