@@ -581,6 +581,9 @@ c += d[3] + "Duration = 0;   SuperDuration = 0;\r\n";
                 ss4 = amg(b, durStr, 180);
                 c += ss4;
                 break;
+            case TribotKeyAction.TurnTo_225Deg:
+                c += amg(b, durStr, 225);
+                break;
             case TribotKeyAction.TurnTo_270Deg:
                 string ss5;
                 ss5 = amg(b, durStr, 270);
