@@ -119,3 +119,44 @@ public class SerialPortTests : IDisposable
         Assert.Empty(CsDevManager.ComPorts);
     }
 }
+
+public class DeviceRegistryTests
+{
+    [Fact]
+    public void ADeviceIsRegisteredOnceAndReadBackAfterInit()
+    {
+        CS.Core.System.Init("Rescue", "ann", 3);
+        string serial = Guid.NewGuid().ToString("N").Substring(0, 20);
+        string cid = CsDevManager.GetCID(serial);
+        Assert.True(CsDevManager.RegisterCsDevice(serial));
+        Assert.False(CsDevManager.RegisterCsDevice(serial));
+        Assert.Single(CsDevManager.GetAllCIDs().FindAll(c => c == cid));
+        Assert.True(CsDevManager.FindRobot(cid));
+
+        CS.Core.System.Init("Rescue", "ann", 3);
+        Assert.True(CsDevManager.FindRobot(cid));
+        Assert.Single(CsDevManager.GetAllCIDs().FindAll(c => c == cid));
+        Assert.False(CsDevManager.FindRobot(CsDevManager.GetCID(serial + "0")));
+    }
+
+    [Fact]
+    public void TheCIDDependsOnAllThreeTexts()
+    {
+        string userType = CsDevManager.userType;
+        CsDevManager.userType = "student";
+        string cid = CsDevManager.GetCID("A50285BIA");
+        Assert.Matches("^[0-9A-F]{32}$", cid);
+        Assert.Equal(cid, CsDevManager.GetCID("A50285BIA"));
+        CsDevManager.userType = "teacher";
+        Assert.NotEqual(cid, CsDevManager.GetCID("A50285BIA"));
+        CsDevManager.userType = userType;
+    }
+
+    [Fact]
+    public void ThePIDIsTakenFromTheHardwareID()
+    {
+        Assert.True(CsDevManager.IsCorretPID(@"USB\VID_1A86&PID_7523\5&1", "7523"));
+        Assert.False(CsDevManager.IsCorretPID(@"USB\VID_1A86&PID_7523\5&1", "7524"));
+        Assert.True(CsDevManager.IsCorretPID(@"ACPI\PNP0501\1", ""));
+    }
+}
