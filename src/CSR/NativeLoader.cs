@@ -5,7 +5,7 @@ using System.Runtime.InteropServices;
 /// One loaded AI library: its handle and the addresses of its exports, zero where the library
 /// has none. 756 bytes of unmanaged memory, as AILoader allocates it.
 /// </summary>
-[StructLayout(LayoutKind.Sequential, Size = 756)]
+[StructLayout(LayoutKind.Sequential, Pack = 4, Size = 756)]
 internal struct CLoader
 {
     public IntPtr Library;
