@@ -67,8 +67,8 @@ internal unsafe partial class Module1
         {
             TreeNode tn = new TreeNode(node.Name);
             tn.Tag = node;
-            TreeNode parent = added.FindLast(t => ((SM_Node)t.Tag).Level == node.Level - 1);
-            if (node.Level > 0 && parent != null)
+            TreeNode parent = node.Level > 0 ? added.FindLast(t => ((SM_Node)t.Tag).Level == node.Level - 1) : null;
+            if (parent != null)
             {
                 parent.Nodes.Add(tn);
             }

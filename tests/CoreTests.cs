@@ -9,16 +9,14 @@ public class CoreTests
     [Fact]
     public void InitAnswersTheLicenceStateAndSetsThePlatform()
     {
+        Robot.Setup();
         string answer = CS.Core.System.Init("Rescue", "ann", 3);
         Assert.StartsWith("Refused by the licence server stand-in: GetLicenceState(Rescue)", answer);
-        string code;
-        Robot.Setup();
-        Robot.Build(Robot.Starts[0], true, out code);
-        Assert.Contains("UpdateRobInfo", code);
+        // Only platform 3's code has UpdateRobInfo.
+        Assert.Contains("UpdateRobInfo", CSR.AI_Manager.GenerateCode(Path.GetTempFileName(), null, "R1"));
 
         CS.Core.System.Init_CSC("Junior", 2);
-        code = CSR.AI_Manager.GenerateCode(Path.GetTempFileName(), null, "R1");
-        Assert.DoesNotContain("UpdateRobInfo", code);
+        Assert.DoesNotContain("UpdateRobInfo", CSR.AI_Manager.GenerateCode(Path.GetTempFileName(), null, "R1"));
     }
 
     [Fact]
