@@ -227,15 +227,15 @@ c+=d[2]+"default:\r\n";
 c+=d[3]+"break;\r\n";
 c+=d[1]+"}\r\n";
 
-        // A non-void OnTimer signature needs a return value; any other return type gets no return
-        // statement.
+        // OnTimer is emitted void whatever its return type, so these return types get a bare return
+        // and the rest no return statement.
         if (ai_Inf.OnTimerFunc.ReturnType == VariableType.Bool)
         {
-            c += d[1] + "return 0;\r\n";
+            c += d[1] + "return;\r\n";
         }
         else if (ai_Inf.OnTimerFunc.ReturnType == VariableType.Byte || ai_Inf.OnTimerFunc.ReturnType == VariableType.Int16)
         {
-            c += d[1] + "return 0;\r\n";
+            c += d[1] + "return;\r\n";
         }
 c+=d[0]+"}\r\n\r\n";
 

@@ -272,9 +272,9 @@ internal unsafe partial class Module1
         result += tt[1] + "}\r\n";
 
         if (ai.OnTimerFunc.ReturnType == VariableType.Bool)
-            result += tt[1] + "return 0;\r\n";
+            result += tt[1] + "return;\r\n";
         else if (ai.OnTimerFunc.ReturnType == VariableType.Byte || ai.OnTimerFunc.ReturnType == VariableType.Int16)
-            result += tt[1] + "return 0;\r\n";
+            result += tt[1] + "return;\r\n";
 
         
         result += tt[0] + "}\r\n\r\n";
@@ -470,9 +470,9 @@ internal unsafe partial class Module1
         result += tt[1] + "}\r\n";
 
         if (ai.OnTimerFunc.ReturnType == VariableType.Bool)
-            result += tt[1] + "return 0;\r\n";
+            result += tt[1] + "return;\r\n";
         else if (ai.OnTimerFunc.ReturnType == VariableType.Byte || ai.OnTimerFunc.ReturnType == VariableType.Int16)
-            result += tt[1] + "return 0;\r\n";
+            result += tt[1] + "return;\r\n";
 
 
         result += tt[0] + "}\r\n\r\n";

@@ -22,7 +22,8 @@ public class AILoaderTests
     [MemberData(nameof(Starts))]
     public void EachGeneratedAILoadsAndAnswers(int start)
     {
-        using (AILoader loader = new AILoader())
+        AILoader loader = new AILoader();
+        using (loader)
         {
             Assert.True(loader.LoadAI(BuildAI(start)));
             Assert.Equal("Testers", loader.TeamName);
@@ -32,6 +33,10 @@ public class AILoaderTests
             Assert.Equal(0, loader.GetCurAction());
             Assert.Equal(start == 2, loader.SetMyState_1(3));
         }
+        // A disposed loader gives the fallbacks, and a second Dispose frees nothing twice.
+        Assert.Equal(-1, loader.GetGameID());
+        loader.UnLoadAI();
+        loader.Dispose();
     }
 
     [Fact]

@@ -21,7 +21,8 @@ public class CodeGenerationTests
     [MemberData(nameof(Starts))]
     public void GeneratedCodeSelectsHoldsAndInterrupts(int start)
     {
-        Robot.Machine();
+        // OnTimer stays void whatever return type its description gives.
+        Robot.Machine().OnTimerFunc.ReturnType = VariableType.Bool;
         string code;
         string ai = Robot.Build(Robot.Starts[start], false, out code);
 

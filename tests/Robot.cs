@@ -7,7 +7,7 @@ using CSR;
 
 /// <summary>
 /// A robot with one distance sensor and two wheels, its state machines, and its generated C code
-/// built with gcc: as a program whose main plays the simulator, or as a shared object.
+/// built with gcc, warnings as errors: as a program whose main plays the simulator, or as a shared object.
 /// </summary>
 static class Robot
 {
@@ -116,11 +116,11 @@ int main(int argc, char **argv)
         code = start(source, null, "R1");
         if (shared)
         {
-            Sh("gcc", "-shared -fPIC -o " + dir + "/ai.so " + source);
+            Sh("gcc", "-Werror -shared -fPIC -o " + dir + "/ai.so " + source);
             return dir + "/ai.so";
         }
         File.AppendAllText(source, Simulator);
-        Sh("gcc", "-o " + dir + "/ai " + source);
+        Sh("gcc", "-Werror -o " + dir + "/ai " + source);
         return dir + "/ai";
     }
 

@@ -32,12 +32,13 @@ namespace CSR
             
       
         /// <summary>
-        /// Passes the pointer together with a size of 756 bytes to the native delete. It does not
-        /// test for null and does not reset the field afterwards.
+        /// Passes the pointer together with a size of 756 bytes to the native delete, which leaves
+        /// a null pointer alone, then clears the field so nothing is freed or used twice.
         /// </summary>
         unsafe private void DeleteLoader()
 	    {
 		    NativeLoader.delete((void*)m_loader, 756u);
+		    m_loader = null;
 	    }
 
 

@@ -303,18 +303,22 @@ namespace CS.Device
                 // 이전에 없던 포트가 새로 생겨났으므로 이를 Manager에 등록하자
                 foreach (ComPortInfo info in temp_list)
                 {
-                    // The inner loop's break only leaves that loop, so every port in the new list
-                    // is registered, including ones already known.
+                    // Only ports not already in the previous scan are registered.
+                    bool known = false;
                     if (_ComPortInfoList != null)
                     {
                         foreach (ComPortInfo info2 in _ComPortInfoList)
                         {
 							if(info.SerialNumber.Equals(info2.serial_number))
+							{
+								known = true;
 								break;
+							}
                         }
                     }
 
-					CsDevManager.RegisterCsDevice(info.serial_number);
+					if (!known)
+						CsDevManager.RegisterCsDevice(info.serial_number);
                 }
 
                 _ComPortInfoList = temp_list;
