@@ -4,6 +4,9 @@ using System.Windows.Forms;
 using CSR;
 using System.IO;
 
+/// <summary>
+/// The C code of a plug-in with all nine games (amd) and of one with game 0 alone (ame).
+/// </summary>
 internal unsafe partial class Module1
 {
     /// <summary>

@@ -5,6 +5,9 @@ using System.Linq;
 using System.Windows.Forms;
 using CSR;
 
+/// <summary>
+/// The C code of game 0 with TurnTo (amf, amg), and the Game functions every generator writes (amh).
+/// </summary>
 internal partial class Module1
 {
     /// <summary>
