@@ -37,7 +37,7 @@ namespace CSR
         /// </summary>
         unsafe private void DeleteLoader()
 	    {
-		    NativeLoader.delete((void*)m_loader, 756u);
+		    NativeLoader.delete(m_loader, 756u);
 		    m_loader = null;
 	    }
 
@@ -176,7 +176,7 @@ namespace CSR
         {
             if (m_loader != null)
             {
-                sbyte* ptr = (sbyte*)CSR.NativeLoader.CLoader_GetDebugInfo(m_loader);
+                sbyte* ptr = CSR.NativeLoader.CLoader_GetDebugInfo(m_loader);
                 return PtrToStringUtf8(ptr);
             }
             else

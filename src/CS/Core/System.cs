@@ -23,7 +23,7 @@ namespace CS.Core
 			// match the native object size.
 			if (m_CSRSystem == null)
 			{
-				m_CSRSystem = Module1.afb(true ? ((CSRSystem*)Module1.@new(856u)) : null);
+				m_CSRSystem = Module1.afb((CSRSystem*)Module1.@new(856u));
 			}
 
 			// The language must be copied before native setup so messages produced during it use
@@ -44,7 +44,7 @@ namespace CS.Core
 		{
 			if (m_CSRSystem == null)
 			{
-				m_CSRSystem = Module1.afb(true ? ((CSRSystem*)Module1.@new(856u)) : null);
+				m_CSRSystem = Module1.afb((CSRSystem*)Module1.@new(856u));
 			}
 
 			CBase.LanHelp.iLanguage = CS.Device.CsDevManager.iLanguage;
@@ -81,7 +81,7 @@ namespace CS.Core
 		{
 			if (m_CSRSystem == null)
 			{
-				m_CSRSystem = Module1.afb(true ? ((CSRSystem*)Module1.@new(856u)) : null);
+				m_CSRSystem = Module1.afb((CSRSystem*)Module1.@new(856u));
 			}
 			return Module1.agc(m_CSRSystem, web_str, HID, WID);
 		}
@@ -90,7 +90,7 @@ namespace CS.Core
 		{
 			if (m_CSRSystem == null)
 			{
-				m_CSRSystem = Module1.afb(true ? ((CSRSystem*)Module1.@new(856u)) : null);
+				m_CSRSystem = Module1.afb((CSRSystem*)Module1.@new(856u));
 			}
 			return Module1.agd(m_CSRSystem, SA, SB, SC, SD);
 		}

@@ -205,7 +205,7 @@ namespace CS.Device
         {
             string pnpDeviceID;
             int i;
-            ComPortInfo ComPortInfo;
+            ComPortInfo portInfo;
 
             List<ComPortInfo> temp_list = new List<ComPortInfo>();
 
@@ -233,15 +233,15 @@ namespace CS.Device
                                     // other COM ports such as built-in ones are skipped.
                                     if (temp_description.Contains("USB Serial") || temp_description.Contains("USB-SERIAL") || temp_description.Contains("CP210x") || temp_description.Contains("Arduino") || temp_description.Contains("2560") || temp_description.Contains("CH340"))
                                     {
-                                        ComPortInfo = new ComPortInfo();   
+                                        portInfo = new ComPortInfo();   
                                         // LastIndexOf takes the final "(COM" so a caption with
                                         // earlier parentheses still yields the port; "USB Serial
                                         // Port (COM5)" becomes "COM5".
                                         String portNamePart = temp_description.Substring(temp_description.LastIndexOf("(COM"));   
                                         String portName = portNamePart.Replace("(", String.Empty).Replace(")", String.Empty);   
-                                        ComPortInfo.name = portName;   
-                                        ComPortInfo.description = temp_description;   
-                                        temp_list.Add(ComPortInfo); 
+                                        portInfo.name = portName;   
+                                        portInfo.description = temp_description;   
+                                        temp_list.Add(portInfo); 
                                             
                                         // Must come after the Add above: the same object is filled
                                         // in afterwards, so the list sees the serial number.
@@ -250,11 +250,11 @@ namespace CS.Device
                                         {
                                             // Twenty zeros stand in when the device ID is empty,
                                             // keeping every serial number twenty characters long.
-                                            ComPortInfo.serial_number = "00000000000000000000";
+                                            portInfo.serial_number = "00000000000000000000";
                                         }
                                        else
                                         {
-                                            ComPortInfo.serial_number = "";
+                                            portInfo.serial_number = "";
                                             // Walks the device ID backwards keeping only ASCII
                                             // letters and digits, so the result is the ID's tail
                                             // reversed; "USB\VID_1A86&PID_7523\5&1" starts "15".
@@ -264,14 +264,14 @@ namespace CS.Device
                                                     || (pnpDeviceID[i] >= 0x61 && pnpDeviceID[i] <= 0x7a)
                                                     || (pnpDeviceID[i] >= 0x41 && pnpDeviceID[i] <= 0x5a))
                                                 {
-                                                    ComPortInfo.serial_number += pnpDeviceID[i];
+                                                    portInfo.serial_number += pnpDeviceID[i];
                                                     // Capped at twenty characters.
-                                                    if (ComPortInfo.serial_number.Length >= 20)
+                                                    if (portInfo.serial_number.Length >= 20)
                                                         break;
                                                 }
                                             }
 
-                                            if (ComPortInfo.serial_number.Length < 20)
+                                            if (portInfo.serial_number.Length < 20)
                                             {
                                                 // Pads from the ID length, not the collected length,
                                                 // so a short result is padded only when the whole ID
@@ -279,7 +279,7 @@ namespace CS.Device
                                                 // than twenty.
                                                 for (i = pnpDeviceID.Length; i < 20; i++)
                                                 {
-                                                    ComPortInfo.serial_number += "0";
+                                                    portInfo.serial_number += "0";
                                                 }
                                             }
                                         }
@@ -352,15 +352,13 @@ namespace CS.Device
 		/// </summary>
 		public static List<ComPortInfo> GetArduinoCOMPorts()
 		{
-			ComPortInfo info;
 			List<ComPortInfo> list = new List<ComPortInfo>();
 			if (_ComPortInfoList == null)
 			{
 				return list;
 			}
-			foreach (ComPortInfo tmp_info in _ComPortInfoList)
+			foreach (ComPortInfo info in _ComPortInfoList)
 			{
-				info = tmp_info;
 				if ((info.description.Contains("Arduino") || info.description.Contains("2560")) || (info.description.Contains("CP210") || info.description.Contains("CH340")))
 				{
 					list.Add(info);
@@ -408,7 +406,7 @@ namespace CS.Device
         }
 		public static int DetectUnplug()
 		{
-			return (Module1.akj());
+			return Module1.akj();
 		}
 
 		/// <summary>
@@ -424,14 +422,14 @@ namespace CS.Device
 		[return: MarshalAs(UnmanagedType.U1)]
 		public static bool FindRobot(string CID)
 		{
-			return (Module1.ajy(CID));
+			return Module1.ajy(CID);
 		}
 
 		[return: MarshalAs(UnmanagedType.U1)]
 		public static bool IsCorretPID(string HID, string PID)
 		{
 			// True only when the given PID equals the value the core derives from the HID.
-			return (PID == Module1.ajt(HID));
+			return PID == Module1.ajt(HID);
 		}
 
 		[return: MarshalAs(UnmanagedType.U1)]
@@ -439,18 +437,17 @@ namespace CS.Device
 		{
 			// Uses software and userType as set at that moment; if they are still null they are
 			// passed as null.
-			return (Module1.aka(SerialNumber, software, userType, csr_system));
+			return Module1.aka(SerialNumber, software, userType, csr_system);
 		}
 
 		static public string GetCID(string SerialNumber)
 		{
-			string userType = CsDevManager.userType;
-			return (Module1.aju(Module1.ajs(software, userType, SerialNumber)));
+			return Module1.aju(Module1.ajs(software, userType, SerialNumber));
 		}
 
 		static public List<string> GetAllCIDs()
 		{
-			return (Module1.ajx());
+			return Module1.ajx();
 		}
 
 		#region  RobotPacketParser
