@@ -6,8 +6,6 @@ using System.Drawing;
 using System.Xml.Serialization;
 using System.Windows.Forms.Design;
 using System.Windows.Forms;
-using System.Windows.Forms.Design.Behavior;
-using CSR;
 
 namespace CSR
 {
@@ -563,14 +561,13 @@ namespace CSR
 
         /// <summary>
         /// Deep-copies the expression list, so editing the clone's expressions leaves the source
-        /// unchanged. Location is assigned twice, which does no harm.
+        /// unchanged.
         /// </summary>
         public StatementDesp Clone()
         {
             StatementDesp sd = new StatementDesp();
 
 
-            sd._Location = this._Location;
             foreach (ExpressionDesp pd in this._Expressions)
             {
                 sd._Expressions.Add(pd.Clone());
@@ -752,7 +749,6 @@ namespace CSR
                 _AutoScrollPostion = fd._AutoScrollPostion;
                 _CPlusPlusName = fd._CPlusPlusName;
                 _CSharpName = fd._CSharpName;
-                _Name = fd._Name;
                 _Parameters.Clear();
                 foreach (ParameterDesp pd in fd._Parameters)
                 {
@@ -847,26 +843,17 @@ namespace CSR
 
         /// <summary>
         /// Appends one entry per sensor in AI_Manager.Sensors, each with that sensor's full range,
-        /// so the new condition does not restrict anything. Any existing entries are kept. The
-        /// guard before the loop skips it when the sensor list is empty.
+        /// so the new condition does not restrict anything. Any existing entries are kept.
         /// </summary>
         public void Init()
         {
-            Int32 i;
-            i = 0;
-            if (i <= CSR.AI_Manager.Sensors.Count - 1)
+            for (Int32 i = 0; i < CSR.AI_Manager.Sensors.Count; i++)
             {
-                do
-                {
-                    SM_Sensor ss = new SM_Sensor();
-                    ss.index = i;
-                    ss.ValMin = CSR.AI_Manager.Sensors[i].Min;
-                    ss.ValMax = CSR.AI_Manager.Sensors[i].Max;
-                    this.sensors.Add(ss);
-
-                    i += 1;
-                }
-                while (i <= CSR.AI_Manager.Sensors.Count - 1);
+                SM_Sensor ss = new SM_Sensor();
+                ss.index = i;
+                ss.ValMin = CSR.AI_Manager.Sensors[i].Min;
+                ss.ValMax = CSR.AI_Manager.Sensors[i].Max;
+                this.sensors.Add(ss);
             }
         }
 
@@ -879,20 +866,14 @@ namespace CSR
         public string GenerateStateString(Boolean isReal)
         {
             string ret;
-            ret = null;
             string temp;
-            temp = null;
-
-            ParameterDesp pd = null;
-
-            Exception error;
-            error = null;
+            ParameterDesp pd;
 
             try
             {
 
                 ret = "(";
-                Boolean _bNeedAnd = false;
+                Boolean needAnd = false;
                 foreach (SM_Sensor ss in sensors)
                 {
                     // Looks up the sensor's defaults by its stored index. An index outside the
@@ -905,13 +886,13 @@ namespace CSR
                     else
                     {
 
-                        if (_bNeedAnd)
+                        if (needAnd)
                         {
                             ret += " && ";
                         }
                         else
                         {
-                            _bNeedAnd = true;
+                            needAnd = true;
                         }
 
                         // Reached only when at least one bound differs from the default, so the
@@ -939,7 +920,7 @@ namespace CSR
                 // Spaces and semicolons are removed from the extra condition before it is used.
                 // What is left must be longer than one character to count.
                 temp = this.Adv_State;
-                if (_bNeedAnd)
+                if (needAnd)
                 { 
                     if (temp != null)
                     {
@@ -953,7 +934,7 @@ namespace CSR
                         }
                     }
                 }
-                else  // bNeedAnd == false
+                else  // needAnd == false
                 {
                     // With no sensor term and no usable extra condition, the result is an
                     // always-true expression: "(1)" when isReal is true and "(true)" otherwise.
@@ -996,8 +977,7 @@ namespace CSR
             }
             catch (Exception ex)
             {
-                error = ex;
-                CLR.Archive.Log(error.Message);
+                CLR.Archive.Log(ex.Message);
             }
             // Returned only when building the string failed. The exception message has already
             // been written to the log.
@@ -1029,16 +1009,9 @@ namespace CSR
             state.Adv_State = this.Adv_State;
             state.AndOr = this.AndOr;
 
-            Int32 i;
-            i = 0;
-            if (i <= sensors.Count - 1)
+            for (Int32 i = 0; i < sensors.Count; i++)
             {
-                do
-                {
-                    state.sensors.Add(sensors[i].Clone());
-                    i += 1;
-                }
-                while (i <= sensors.Count - 1);
+                state.sensors.Add(sensors[i].Clone());
             }
 
             return state;
@@ -1104,16 +1077,9 @@ namespace CSR
             aa.Name = this.Name;
             aa.type = this.type;
 
-            Int32 i;
-            i = 0;
-            if (i <= this.actuators.Count - 1)
+            for (Int32 i = 0; i < this.actuators.Count; i++)
             {
-                do
-                {
-                    aa.actuators.Add(this.actuators[i].Clone());
-                    i += 1;
-                }
-                while (i <= this.actuators.Count - 1);
+                aa.actuators.Add(this.actuators[i].Clone());
             }
 
             return aa;
@@ -1153,35 +1119,21 @@ namespace CSR
         /// </summary>
         public void Init()
         {
-            Int32 i;
-            i = 0;
-            if (i <= CSR.AI_Manager.Actions.Count - 1)
+            for (Int32 i = 0; i < CSR.AI_Manager.Actions.Count; i++)
             {
-                do
-                {
-                    SM_Acuator sa = new SM_Acuator();
-                    sa.index = i;
-                    sa.val = CSR.AI_Manager.Actions[i].Min;
-                    this.Action.actuators.Add(sa);
-                    i += 1;
-                }
-                while (i <= CSR.AI_Manager.Actions.Count - 1);
+                SM_Acuator sa = new SM_Acuator();
+                sa.index = i;
+                sa.val = CSR.AI_Manager.Actions[i].Min;
+                this.Action.actuators.Add(sa);
             }
 
-            Int32 j;
-            j = 0;
-            if (j <= CSR.AI_Manager.Sensors.Count - 1)
+            for (Int32 j = 0; j < CSR.AI_Manager.Sensors.Count; j++)
             {
-                do
-                {
-                    SM_Sensor ss = new SM_Sensor();
-                    ss.index = j;
-                    ss.ValMin = CSR.AI_Manager.Sensors[j].Min;
-                    ss.ValMax = CSR.AI_Manager.Sensors[j].Max;
-                    this.State.sensors.Add(ss);
-                    j += 1;
-                }
-                while (j <= CSR.AI_Manager.Sensors.Count - 1);
+                SM_Sensor ss = new SM_Sensor();
+                ss.index = j;
+                ss.ValMin = CSR.AI_Manager.Sensors[j].Min;
+                ss.ValMax = CSR.AI_Manager.Sensors[j].Max;
+                this.State.sensors.Add(ss);
             }
         }
 
