@@ -16,8 +16,7 @@ internal partial class Module1
     /// </summary>
     unsafe internal static string amf(AI_Fun* b, string filename, TreeNode tree, string RobotID)
     {
-        SM_AI ai_Inf;
-        ai_Inf = AI_Manager.AI;
+        SM_AI ai = AI_Manager.AI;
 
 
         string c;
@@ -30,7 +29,6 @@ internal partial class Module1
    null, null, null, null, null };
 
 
-        List<SM_Node> Nodes = new List<SM_Node>();
         List<VariableDesp> Vars = null;
         // amc fills Vars; the debug string below iterates it, so Vars must come back non-null even
         // when there are no variables.
@@ -86,7 +84,7 @@ c += "\"";
         c += " \r\n";
         c += d[0] + "DLL_EXPORT char* GetTeamName()\r\n";
         c += d[0] + "{\r\n";
-        c += d[1] + " return \"" + ai_Inf.TeamName + "\";\r\n";
+        c += d[1] + " return \"" + ai.TeamName + "\";\r\n";
         c += d[0] + "}\r\n";
         c += "\r\n";
         c += "DLL_EXPORT int GetCurAction()\r\n";
@@ -101,7 +99,7 @@ c += "\"";
         int i = 0;
         // Input pin i is read from AI_IN[i] and echoed to packet[i]; with three pins the total
         // lands in packet[3], so packet needs one slot more than there are input pins.
-        foreach (ParameterDesp item in ai_Inf.MB_Interface.InputPins)
+        foreach (ParameterDesp item in ai.MB_Interface.InputPins)
         {
          c += d[1] + item.Name + " = AI_IN[" + i + "]; packet[" + i + "] = " + item.Name + "; sum += " + item.Name + ";\r\n";
             i += 1;
@@ -114,7 +112,7 @@ c += "\"";
         int j = 0;
         // Output pins are written to AI_OUT in the same order as MB_Interface.OutputPins, so that
         // order is the command layout.
-        foreach (ParameterDesp item in ai_Inf.MB_Interface.OutputPins)
+        foreach (ParameterDesp item in ai.MB_Interface.OutputPins)
         {
             c += d[1] + "AI_OUT[" + j + "] = " + item.Name + ";\r\n";
             j += 1;
@@ -201,7 +199,7 @@ c += "\"";
 
  // Emits Game0 only; amh returns an empty string when Nodes0 is empty, which is why case 0 below
  // is guarded by the same count.
- c += amh(b, 0, ai_Inf.Nodes0, ai_Inf.Game0);
+ c += amh(b, 0, ai.Nodes0, ai.Game0);
 
 
 
@@ -220,7 +218,7 @@ foreach (ParameterDesp item in AI_Manager.AI.MB_Interface.OutputPins)
     c+=d[3]+item.Name+"=0;\r\n";
 }
 c+=d[3]+"break;\r\n";
-if (ai_Inf.Nodes0.Count > 0)
+if (ai.Nodes0.Count > 0)
             {
 c+=d[2]+"case 0:\r\n";
 c+=d[3]+"Game0();\r\n";
@@ -232,19 +230,19 @@ c+=d[1]+"}\r\n";
 
         // OnTimer is emitted void whatever its return type, so these return types get a bare return
         // and the rest no return statement.
-        if (ai_Inf.OnTimerFunc.ReturnType == VariableType.Bool)
+        if (ai.OnTimerFunc.ReturnType == VariableType.Bool)
         {
             c += d[1] + "return;\r\n";
         }
-        else if (ai_Inf.OnTimerFunc.ReturnType == VariableType.Byte || ai_Inf.OnTimerFunc.ReturnType == VariableType.Int16)
+        else if (ai.OnTimerFunc.ReturnType == VariableType.Byte || ai.OnTimerFunc.ReturnType == VariableType.Int16)
         {
             c += d[1] + "return;\r\n";
         }
 c+=d[0]+"}\r\n\r\n";
 
-        StreamWriter mw = File.CreateText(filename);
-        mw.Write(c);
-        mw.Close();
+        StreamWriter sw = File.CreateText(filename);
+        sw.Write(c);
+        sw.Close();
 
         return c;
     }
@@ -256,12 +254,7 @@ c+=d[0]+"}\r\n\r\n";
     /// </summary>
     unsafe internal static string amg(AI_Fun* b, string DurStr, int deg)
     {
-        string c = "";
-
-
-        c += "            TurnTo(Compass," + deg + ");\r\n";
-   
-        return c;
+        return "            TurnTo(Compass," + deg + ");\r\n";
     }
     /// <summary>
     /// Emits "void Game&lt;GameID&gt;()" only for GameID 0 to 8 with at least one node; anything
@@ -290,140 +283,130 @@ c+=d[0]+"}\r\n\r\n";
 
             string durStr;
 
-            string e;
-
-            string f;
-
             
 c += d[0] + "void Game" + GameID + "()\r\n";
 c += "{\r\n";
 c += "\r\n";
 
     /////Super action Select.
-              e="";
+              string superCode = "";
 // SuperDuration counts down once per tick ahead of any super-action selection, so super actions
 // and ordinary actions keep separate timers.
-e += d[1] + "if(SuperDuration>0)\r\n";
-e += d[1] + "{\r\n";
-e += d[2] + "SuperDuration--;\r\n";
-e += d[1] + "}\r\n";
+superCode += d[1] + "if(SuperDuration>0)\r\n";
+superCode += d[1] + "{\r\n";
+superCode += d[2] + "SuperDuration--;\r\n";
+superCode += d[1] + "}\r\n";
 
 
 
 
     // alu turns the flat node list into up to three levels of tree; the loops below walk exactly
     // three levels, so deeper nodes are not emitted.
-    TreeNode trn = new TreeNode();
-        alu(b, trn, Nodes);
+    TreeNode tree = new TreeNode();
+        alu(b, tree, Nodes);
     List<SM_Node> nodes = new List<SM_Node>();
 
-f="";
-if (0 < trn.Nodes.Count)
+string otherCode = "";
+if (0 < tree.Nodes.Count)
 {
-    int ii;
-    ii = 0;
+    int ii = 0;
     int CurID = 1;
    bool bAddSuper = false;
     do
     {
-        TreeNode tr10;
-        tr10 = trn.Nodes[ii];
-        SM_Node Node10;
-        Node10 = tr10.Tag as SM_Node;
-        int bAddSuper10 = 0;
+        TreeNode topTree = tree.Nodes[ii];
+        SM_Node topNode = topTree.Tag as SM_Node;
+        int topSuper = 0;
 
-        // Each top-level node and its whole subtree go to one buffer: super actions into e, all
-        // others into f. bAddSuper10 records the choice for the child levels.
-        if (Node10.Action.type == ACTION_TYPE.Super)
+        // Each top-level node and its whole subtree go to one buffer: super actions into superCode,
+        // all others into otherCode. topSuper records the choice for the child levels.
+        if (topNode.Action.type == ACTION_TYPE.Super)
         {
-            bAddSuper10=1; 
+            topSuper=1; 
             bAddSuper = true;
-            e += ami(b, nodes, ref  CurID, false, Node10, 1);
+            superCode += ami(b, nodes, ref  CurID, false, topNode, 1);
         }
         else
         {
-            bAddSuper10 = 2; 
-            f += ami(b, nodes, ref  CurID, false, Node10, 1);
+            topSuper = 2; 
+            otherCode += ami(b, nodes, ref  CurID, false, topNode, 1);
         }
 
 
         int jj = 0;
-        if (0 < tr10.Nodes.Count)
+        if (0 < topTree.Nodes.Count)
         {
             do
             {
 
 
 
-                TreeNode tr11;
-                tr11 = tr10.Nodes[jj];
-                SM_Node Node11;
-                Node11 = tr11.Tag as SM_Node;
+                TreeNode childTree = topTree.Nodes[jj];
+                SM_Node childNode = childTree.Tag as SM_Node;
                 // The first child of each level is passed true and later ones false, which
                 // presumably opens the chain for that level; every node's block is closed by a
                 // brace at its depth after its children.
                 if (jj == 0)
                 {
-                    if (bAddSuper10 == 1){ e += ami(b, nodes, ref  CurID, true, Node11, 2);}
-                    else { f += ami(b, nodes, ref  CurID, true, Node11, 2); }
+                    if (topSuper == 1){ superCode += ami(b, nodes, ref  CurID, true, childNode, 2);}
+                    else { otherCode += ami(b, nodes, ref  CurID, true, childNode, 2); }
                 }
                 else
                 {
-                    if (bAddSuper10 == 1) { e += ami(b, nodes, ref  CurID, false, Node11, 2); }
-                    else { f += ami(b, nodes, ref  CurID, false, Node11, 2); }
+                    if (topSuper == 1) { superCode += ami(b, nodes, ref  CurID, false, childNode, 2); }
+                    else { otherCode += ami(b, nodes, ref  CurID, false, childNode, 2); }
                 }
              
 
                 int kk = 0;
-                if (0 < tr11.Nodes.Count)
+                if (0 < childTree.Nodes.Count)
                 {
                     do
                     {
-                        SM_Node Node12;
-                        Node12 = tr11.Nodes[kk].Tag as SM_Node;
+                        SM_Node grandchildNode = childTree.Nodes[kk].Tag as SM_Node;
                         if (kk == 0)
                         {
-                            if (bAddSuper10 == 1)
+                            if (topSuper == 1)
                             {
-                                e += ami(b, nodes, ref  CurID, true, Node12, 3);
-                                e += d[3] + "}\r\n";
+                                superCode += ami(b, nodes, ref  CurID, true, grandchildNode, 3);
+                                superCode += d[3] + "}\r\n";
                             }
                             else
                             {
-                                f += ami(b, nodes, ref CurID, true, Node12, 3);
-                                f += d[3] + "}\r\n";
+                                otherCode += ami(b, nodes, ref CurID, true, grandchildNode, 3);
+                                otherCode += d[3] + "}\r\n";
                             }
                         }
                         else
                         {
-                            if (bAddSuper10 == 1)
+                            if (topSuper == 1)
                             {
-                                e += ami(b, nodes, ref CurID, false, Node12, 3);
-                                e += d[3] + "}\r\n";
+                                superCode += ami(b, nodes, ref CurID, false, grandchildNode, 3);
+                                superCode += d[3] + "}\r\n";
                             }
                             else
                             {
-                                f += ami(b, nodes, ref CurID, false, Node12, 3);
-                                f += d[3] + "}\r\n";
+                                otherCode += ami(b, nodes, ref CurID, false, grandchildNode, 3);
+                                otherCode += d[3] + "}\r\n";
                             }
                         }
                         
                         kk += 1;
-                    } while (kk < tr11.Nodes.Count);
+                    } while (kk < childTree.Nodes.Count);
                 }
-             if (bAddSuper10 == 1) { e += d[2]+"}\r\n"; } else { f += d[2] + "}\r\n"; }
+             if (topSuper == 1) { superCode += d[2]+"}\r\n"; } else { otherCode += d[2] + "}\r\n"; }
                 jj += 1;
-            } while (jj < tr10.Nodes.Count);
+            } while (jj < topTree.Nodes.Count);
         }
-        if (bAddSuper10 == 1)
-        { e += d[1] + "}\r\n"; } else { f += d[1] + "}\r\n"; }
+        if (topSuper == 1)
+        { superCode += d[1] + "}\r\n"; } else { otherCode += d[1] + "}\r\n"; }
         ii += 1;
-    } while (ii < trn.Nodes.Count);
+    } while (ii < tree.Nodes.Count);
     // Super selection code is placed first, and ordinary Duration handling becomes its "else if",
     // so while a super action runs the normal countdown and selection are skipped.
     if (bAddSuper)
     {
-        c += e;
+        c += superCode;
         c += d[1]+"else if(Duration>0)\r\n";
     }
     else
@@ -441,7 +424,7 @@ c+=d[1]+"{\r\n";
 c+=d[2]+"Duration--;\r\n";
 c+=d[1]+"}\r\n";
 
-c += f;
+c += otherCode;
 
 
 
@@ -455,19 +438,18 @@ foreach (SM_Node item in nodes)
 c+=d[2] + "case "+item.Index+":\r\n";
     foreach (SM_Acuator act in item.Action.actuators)
     {
-        string b0;
-        b0 = CSR.AI_Manager.Actions[act.index].Name;
+        string name = CSR.AI_Manager.Actions[act.index].Name;
         if (CSR.AI_Manager.Actions[act.index].VarType == VariableType.Bool)
         {
             if (act.val == 0)
             {
                 ////Down order.
-                c += d[3] + b0 + " = false;\r\n";
+                c += d[3] + name + " = false;\r\n";
             }
             else
             {
                 ////Up order.
-                c += d[3] + b0 + " = true;\r\n";
+                c += d[3] + name + " = true;\r\n";
             }
         }
         else
@@ -482,18 +464,17 @@ c+=d[2] + "case "+item.Index+":\r\n";
                 }
             }
 
-            c += d[3] + b0 + "="+act.val+";\r\n";
+            c += d[3] + name + "="+act.val+";\r\n";
         }
     }
     durStr="Duration";
-    CSR.SM_Action act10;
-    act10 = item.Action;
+    SM_Action action = item.Action;
     // Timed key actions test SuperDuration when the action is a super action, otherwise Duration.
-    if(act10.type==ACTION_TYPE.Super)
+    if(action.type==ACTION_TYPE.Super)
     {
         durStr="SuperDuration";
     }
-    if(act10.type==ACTION_TYPE.Non_Interrupt)
+    if(action.type==ACTION_TYPE.Non_Interrupt)
     {
         // Non-interrupt actions hold Duration at 128 every tick and only clear it when the exit
         // state is true, so they run until that state occurs.
@@ -502,7 +483,7 @@ c+=d[2] + "case "+item.Index+":\r\n";
     }
     else
     {
-        switch (act10.KeyAction)
+        switch (action.KeyAction)
         {
             case TribotKeyAction.GameEnd:
                 // Ends on the last tick of either timer, or at once when neither timer is running.
@@ -553,49 +534,35 @@ c += d[3] + "}\r\n";
             case TribotKeyAction.Teleport3:
                 // Maps the three teleport key actions to Teleport values by subtracting 3 from the
                 // enum value, so they depend on their numeric positions.
-                c += d[3] + " Teleport =" + ((int)act10.KeyAction - 3) + ";  \r\n";
+                c += d[3] + " Teleport =" + ((int)action.KeyAction - 3) + ";  \r\n";
 c += d[3] + "LoadedObjects = 0;\r\n";
 c += d[3] + "WheelLeft = 0;  WheelRight = 0;  LED_1=0;\r\n";
 c += d[3] + "Duration = 0;   SuperDuration = 0;\r\n";
                 break;
 
             case TribotKeyAction.TurnTo_0Deg:
-                string ss;
-                ss = amg(b, durStr, 0);
-                c += ss;
+                                c += amg(b, durStr, 0);
                 break;
             case TribotKeyAction.TurnTo_45Deg:
-                string ss1;
-                ss1 = amg(b, durStr, 45);
-                c += ss1;
+                                c += amg(b, durStr, 45);
                 break;
             case TribotKeyAction.TurnTo_90Deg:
-                string ss2;
-                ss2 = amg(b, durStr, 90);
-                c += ss2;
+                                c += amg(b, durStr, 90);
                 break;
             case TribotKeyAction.TurnTo_135Deg:
-                string ss3;
-                ss3 = amg(b, durStr, 135);
-                c += ss3;
+                                c += amg(b, durStr, 135);
                 break;
             case TribotKeyAction.TurnTo_180Deg:
-                string ss4;
-                ss4 = amg(b, durStr, 180);
-                c += ss4;
+                                c += amg(b, durStr, 180);
                 break;
             case TribotKeyAction.TurnTo_225Deg:
                 c += amg(b, durStr, 225);
                 break;
             case TribotKeyAction.TurnTo_270Deg:
-                string ss5;
-                ss5 = amg(b, durStr, 270);
-                c += ss5;
+                                c += amg(b, durStr, 270);
                 break;
             case TribotKeyAction.TurnTo_315Deg:
-                string ss6;
-                ss6 = amg(b, durStr, 315);
-                c += ss6;
+                                c += amg(b, durStr, 315);
                 break;
 
             case TribotKeyAction.DeliveryB:
