@@ -26,10 +26,10 @@ internal unsafe partial class Module1
         tt[3] = "            ";
         SM_AI ai = AI_Manager.AI;
              
-        List<VariableDesp> UsedVaribleSet = null;
-        // amc returns the leading part of the source and fills UsedVaribleSet. It must run before
+        List<VariableDesp> UsedVariableSet = null;
+        // amc returns the leading part of the source and fills UsedVariableSet. It must run before
         // the debug-info loops below, because they walk that list.
-        result = amc(b, out UsedVaribleSet, RobotID, tt);
+        result = amc(b, out UsedVariableSet, RobotID, tt);
 
         result += "\r\n#define CsBot_AI_C//DO NOT delete this line\r\n";
         result += "\r\n";
@@ -72,12 +72,12 @@ internal unsafe partial class Module1
         // The format string and the argument list come from the same list in the same order, so
         // each %d pairs with its variable. For variables A and B the output is sprintf(info,
         // "A=%d;B=%d;",A,B). With an empty list it becomes sprintf(info, "").
-        foreach (VariableDesp v in UsedVaribleSet)
+        foreach (VariableDesp v in UsedVariableSet)
         {
             result += (v.Name + "=%d;");
         }
         result += "\"";
-        foreach (VariableDesp v in UsedVaribleSet)
+        foreach (VariableDesp v in UsedVariableSet)
         {
             result += ("," + v.Name);
         }
@@ -155,8 +155,7 @@ internal unsafe partial class Module1
         result += tt[0] + "DLL_EXPORT void SetDataAI(volatile int* packet, volatile int *AI_IN)\r\n";
         result += tt[0] + "{\r\n\r\n";
         result += tt[1] + "int sum = 0;\r\n\r\n";
-        int ii;
-        ii = 0;
+        int ii = 0;
         // Input pin i is read from AI_IN[i] and echoed to packet[i]. The pin order of InputPins
         // therefore fixes the slot layout the simulator sees.
         foreach (ParameterDesp a in ai.MB_Interface.InputPins)
@@ -304,9 +303,9 @@ internal unsafe partial class Module1
         tt[3] = "            ";
         SM_AI ai = AI_Manager.AI;
               
-        List<VariableDesp> UsedVaribleSet = null;
-        // Must run before the debug-info loops, since it fills UsedVaribleSet.
-        result = amc(b, out UsedVaribleSet, RobotID, tt);
+        List<VariableDesp> UsedVariableSet = null;
+        // Must run before the debug-info loops, since it fills UsedVariableSet.
+        result = amc(b, out UsedVariableSet, RobotID, tt);
 
         result += "\r\n#define CsBot_AI_C//DO NOT delete this line\r\n";
         result += "\r\n";
@@ -340,12 +339,12 @@ internal unsafe partial class Module1
         // for A and B the output is sprintf(info, "A=%d;B=%d;",A,B).
         result += tt[1] + "static char info[3000];\r\n";
         result += tt[1] + "sprintf(info, \"";
-        foreach (VariableDesp v in UsedVaribleSet)
+        foreach (VariableDesp v in UsedVariableSet)
         {
             result += (v.Name + "=%d;");
         }
         result += "\"";
-        foreach (VariableDesp v in UsedVaribleSet)
+        foreach (VariableDesp v in UsedVariableSet)
         {
             result += ("," + v.Name);
         }
@@ -419,8 +418,7 @@ internal unsafe partial class Module1
         result += tt[0] + "DLL_EXPORT void SetDataAI(volatile int* packet, volatile int *AI_IN)\r\n";
         result += tt[0] + "{\r\n\r\n";
         result += tt[1] + "int sum = 0;\r\n\r\n";
-        int ii;
-        ii = 0;
+        int ii = 0;
         // The slot layout is the same as in amd. Pin i maps to AI_IN[i] and packet[i], and the sum
         // lands in packet[pin count].
         foreach (ParameterDesp a in ai.MB_Interface.InputPins)
