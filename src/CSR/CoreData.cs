@@ -880,10 +880,7 @@ namespace CSR
                     // current AI_Manager.Sensors list throws, and the catch below turns that into
                     // a logged empty string.
                     pd = CSR.AI_Manager.Sensors[ss.index];
-                    if (ss.ValMin == pd.Min && ss.ValMax == pd.Max)
-                    { 
-                    }
-                    else
+                    if (ss.ValMin != pd.Min || ss.ValMax != pd.Max)
                     {
 
                         if (needAnd)
