@@ -72,8 +72,7 @@ namespace CSR
             m_loader = (CLoader*)Module1.@new(756u);
             if (!CSR.NativeLoader.CLoader_LoadAI(m_loader, DllName))
             {
-                CSR.NativeLoader.free(m_loader);
-                m_loader = null;
+                DeleteLoader();
                 return false;
             }
             sbyte* name = CSR.NativeLoader.CLoader_GetTeamName(m_loader);
