@@ -1124,14 +1124,7 @@ namespace CSR
                 this.Action.actuators.Add(sa);
             }
 
-            for (Int32 j = 0; j < CSR.AI_Manager.Sensors.Count; j++)
-            {
-                SM_Sensor ss = new SM_Sensor();
-                ss.index = j;
-                ss.ValMin = CSR.AI_Manager.Sensors[j].Min;
-                ss.ValMax = CSR.AI_Manager.Sensors[j].Max;
-                this.State.sensors.Add(ss);
-            }
+            this.State.Init();
         }
 
         /// <summary>
